@@ -1,0 +1,164 @@
+using System;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace TreeExXML
+{
+    /// <summary>
+    /// Converts between the command tree and the XML file. Each element name is a node's Text and
+    /// its "Tag" attribute is the node's Tag.
+    /// </summary>
+    class TreeExXMLCls
+    {
+        private TreeView thetreeview;
+        private string xmlfilepath;
+        private XmlTextWriter textWriter;
+        private XmlNode Xmlroot;
+        private XmlDocument textdoc;
+
+        public TreeExXMLCls()
+        {
+            this.textdoc = new XmlDocument();
+            // With no resolver, loading never fetches external DTDs or entities.
+            this.textdoc.XmlResolver = null;
+        }
+
+        ~TreeExXMLCls()
+        {
+        }
+
+        /// <summary>
+        /// Truncates the file to an empty SMenu root with a comment, reloads it, and then appends
+        /// the whole tree. Always returns 0.
+        /// </summary>
+        public int TreeToXML(TreeView TheTreeView, string XMLFilePath)
+        {
+            thetreeview = TheTreeView;
+            xmlfilepath = XMLFilePath;
+            textWriter = new XmlTextWriter(xmlfilepath, null);
+            textWriter.Formatting = Formatting.Indented;
+            textWriter.WriteStartDocument();
+            textWriter.WriteComment("请勿修改此文件！请勿修改此文件！");
+            textWriter.WriteStartElement("SMenu");
+            textWriter.WriteEndElement();
+            textWriter.WriteEndDocument();
+            textWriter.Close();
+            textdoc.Load(xmlfilepath);
+            textdoc.CreateElement(thetreeview.Nodes[0].Text);
+            Xmlroot = textdoc.SelectSingleNode("SMenu");
+            TransTreeSav(thetreeview.Nodes, (XmlElement)Xmlroot);
+            return 0;
+        }
+
+        private int TransTreeSav(TreeNodeCollection nodes, XmlElement ParXmlnode)
+        {
+            Xmlroot = textdoc.SelectSingleNode("SMenu");
+            XmlElement newelement;
+            foreach (TreeNode node in nodes)
+            {
+                // CreateElement throws XmlException when node text is not a valid XML name.
+                // Callers catch this and undo the change.
+                newelement = textdoc.CreateElement(node.Text);
+                newelement.SetAttribute("Tag", (string)node.Tag);
+                ParXmlnode.AppendChild(newelement);
+                if (node.Nodes.Count > 0)
+                {
+                    TransTreeSav(node.Nodes, newelement);
+                }
+            }
+            // Saves at the end of every recursive call, so the outermost call writes the complete
+            // tree.
+            textdoc.Save(xmlfilepath);
+            return 0;
+        }
+
+        /// <summary>
+        /// Each direct child of the root becomes a top-level node. It must carry at least one
+        /// attribute, because Attributes[0] is read without a check. A missing root element also
+        /// fails here.
+        /// </summary>
+        public int XMLToTree(string XMLFilePath, TreeView TheTreeView, string XmlRoot)
+        {
+            thetreeview = TheTreeView;
+            xmlfilepath = XMLFilePath;
+            textdoc.Load(xmlfilepath);
+            XmlNode Xmlroot = textdoc.SelectSingleNode(XmlRoot);//XML所有节点
+            TreeNode newNode;//生成的TREE节点
+            foreach (XmlNode pNode in Xmlroot.ChildNodes)
+            {
+                newNode = new TreeNode();//创建新树节点
+                newNode.Text = pNode.Name;//使新树节点与XML节点名称相同
+                newNode.Tag = pNode.Attributes[0].Value;
+                thetreeview.Nodes.Add(newNode);
+                TransXML(pNode.ChildNodes, newNode);
+            }
+            return 0;
+        }
+
+        private int TransXML(XmlNodeList Xmlnodes, TreeNode partrenod)
+        {
+            TreeNode newnode;
+            foreach (XmlNode Xmlnode in Xmlnodes)
+            {
+                newnode = new TreeNode();
+                newnode.Text = Xmlnode.Name;
+                // Deeper elements may lack attributes, and their Tag then stays null.
+                if (Xmlnode.Attributes.Count > 0 && Xmlnode.Attributes[0] != null)
+                {
+                    newnode.Tag = Xmlnode.Attributes[0].Value;
+                }
+                partrenod.Nodes.Add(newnode);
+                if (Xmlnode.ChildNodes.Count > 0)
+                {
+                    TransXML(Xmlnode.ChildNodes, newnode);
+                }
+            }
+
+            return 0;
+        }
+
+        private TreeNode GetNodeByPath(string path, TreeView treeView)
+        {
+            TreeNode node = new TreeNode();
+            string[] pathLevel = path.Split('\\');
+            int n = 0;
+            foreach (TreeNode nc in treeView.Nodes)
+            {
+                if (nc.Text == pathLevel[n].ToString())
+                {
+                    node = nc;
+                    n++;
+                    break;
+                }
+            }
+            if (n < pathLevel.Length)
+            {
+                node = GetSubNode(node, pathLevel, n);
+            }
+            return node;
+
+        }
+
+        private TreeNode GetSubNode(TreeNode node, string[] pathLevel, int i)
+        {
+            TreeNode subNode = new TreeNode();
+            foreach (TreeNode nc in node.Nodes)
+            {
+                if (nc.Text == pathLevel[i].ToString())
+                {
+                    subNode = nc;
+                    i++;
+                    if (i == pathLevel.Length)
+                    {
+                        break;
+                    }
+                    else if (i < pathLevel.Length)
+                    {
+                        subNode = GetSubNode(subNode, pathLevel, i);
+                    }
+                }
+            }
+            return subNode;
+        }
+    }
+}
