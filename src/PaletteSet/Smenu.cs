@@ -168,11 +168,11 @@ namespace PaletteSet
                 // behind.
                 if(treeView1.SelectedNode.Parent.Nodes.Count == 1)
                 {
-                    treeView1.Nodes.Remove(treeView1.SelectedNode.Parent);
+                    treeView1.SelectedNode.Parent.Remove();
                 }
                 else
                 {
-                	treeView1.Nodes.Remove(treeView1.SelectedNode);
+                	treeView1.SelectedNode.Remove();
                 }
                 SaveXml();
             }
