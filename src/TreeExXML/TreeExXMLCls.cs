@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -28,14 +29,16 @@ namespace TreeExXML
         }
 
         /// <summary>
-        /// Truncates the file to an empty SMenu root with a comment, reloads it, and then appends
-        /// the whole tree. Always returns 0.
+        /// Builds an empty SMenu root with a comment in memory, appends the whole tree, and only
+        /// then rewrites the file, so a node that can't be saved leaves the file as it was.
+        /// Always returns 0.
         /// </summary>
         public int TreeToXML(TreeView TheTreeView, string XMLFilePath)
         {
             thetreeview = TheTreeView;
             xmlfilepath = XMLFilePath;
-            textWriter = new XmlTextWriter(xmlfilepath, null);
+            MemoryStream skeleton = new MemoryStream();
+            textWriter = new XmlTextWriter(skeleton, null);
             textWriter.Formatting = Formatting.Indented;
             textWriter.WriteStartDocument();
             textWriter.WriteComment("请勿修改此文件！请勿修改此文件！");
@@ -43,10 +46,11 @@ namespace TreeExXML
             textWriter.WriteEndElement();
             textWriter.WriteEndDocument();
             textWriter.Close();
-            textdoc.Load(xmlfilepath);
+            textdoc.Load(new MemoryStream(skeleton.ToArray()));
             textdoc.CreateElement(thetreeview.Nodes[0].Text);
             Xmlroot = textdoc.SelectSingleNode("SMenu");
             TransTreeSav(thetreeview.Nodes, (XmlElement)Xmlroot);
+            textdoc.Save(xmlfilepath);
             return 0;
         }
 
@@ -66,9 +70,6 @@ namespace TreeExXML
                     TransTreeSav(node.Nodes, newelement);
                 }
             }
-            // Saves at the end of every recursive call, so the outermost call writes the complete
-            // tree.
-            textdoc.Save(xmlfilepath);
             return 0;
         }
 

@@ -175,9 +175,11 @@ namespace PaletteSet.Tests
 
             string saved = File.ReadAllText(Path.Combine(directory, "Smenu.xml"));
             List<Form> alerts = new List<Form>();
-            Ui.OnDialogs(Ui.Enter("多 段线", "PLINE"), Ui.Dismiss(alerts));
+            string atAlert = null;
+            Ui.OnDialogs(Ui.Enter("多 段线", "PLINE"), f => { atAlert = File.ReadAllText(Path.Combine(directory, "Smenu.xml")); Ui.Dismiss(alerts)(f); });
             Choose("AddCommand");
             Assert.Single(alerts);
+            Assert.Equal(saved, atAlert);
             Assert.Equal(3, Node("自定义命令", "绘图").Nodes.Count);
             Assert.Equal(saved, File.ReadAllText(Path.Combine(directory, "Smenu.xml")));
         }
