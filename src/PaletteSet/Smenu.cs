@@ -165,8 +165,8 @@ namespace PaletteSet
             if (e.ClickedItem == RemoveCommand)
             {
                 // Removing the last child also removes its parent, so no empty group is left
-                // behind.
-                if(treeView1.SelectedNode.Parent.Nodes.Count == 1)
+                // behind. The "@User" node itself is never removed.
+                if(treeView1.SelectedNode.Parent.Nodes.Count == 1 && (string)treeView1.SelectedNode.Parent.Tag != "@User")
                 {
                     treeView1.SelectedNode.Parent.Remove();
                 }

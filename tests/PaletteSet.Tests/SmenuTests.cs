@@ -202,7 +202,7 @@ namespace PaletteSet.Tests
         }
 
         [Fact]
-        public void RemoveTakesCommandOut_AndItsGroupWhenLast()
+        public void RemoveTakesCommandOut_AndItsGroupWhenLast_ButNeverTheUserNode()
         {
             Open();
             RightClick(Node("自定义命令", "绘图", "多段线"));
@@ -215,6 +215,13 @@ namespace PaletteSet.Tests
             Choose("RemoveCommand");
             Assert.Null(Node("自定义命令", "标注"));
             Assert.Null(Saved("自定义命令", "标注"));
+
+            File.WriteAllText(Path.Combine(directory, "Smenu.xml"), "<SMenu><自定义命令 Tag=\"@User\"><测量 Tag=\"DIST\" /></自定义命令></SMenu>");
+            Open();
+            RightClick(Node("自定义命令", "测量"));
+            Choose("RemoveCommand");
+            Assert.Empty(Node("自定义命令").Nodes);
+            Assert.Equal("@User", Saved("自定义命令"));
         }
 
         [Fact]
