@@ -140,6 +140,17 @@ namespace PaletteSet
                 {
                     treeView1.SelectedNode.Tag = templateDialog.Command;
                     treeView1.SelectedNode.Text = templateDialog.CommandName;
+                    try
+                    {
+                        SaveXml();
+                    }
+                    catch
+                    {
+                        Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog("菜单创建失败！\n菜单配置文件中可能存在不合法字符。");
+                        treeView1.SelectedNode.Text = templateDialog.TempText;
+                        treeView1.SelectedNode.Tag = "@Uninitialize";
+                        SaveXml();
+                    }
                 }
 
             }

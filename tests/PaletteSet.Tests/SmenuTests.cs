@@ -232,12 +232,17 @@ namespace PaletteSet.Tests
         }
 
         [Fact]
-        public void DoubleClickOnPlaceholderEditsIt()
+        public void DoubleClickOnPlaceholderEditsAndSavesIt_OrKeepsItOnInvalidName()
         {
             Open();
+            Ui.OnDialogs(Ui.Enter("圆 弧", "ARC"), Ui.Dismiss(new List<Form>()));
+            DoubleClick(Node("自定义命令", "编辑", "未加入命令"));
+            Assert.Equal("@Uninitialize", Node("自定义命令", "编辑", "未加入命令").Tag);
+
             Ui.OnDialogs(Ui.Enter("圆", "CIRCLE"));
             DoubleClick(Node("自定义命令", "编辑", "未加入命令"));
             Assert.Equal("CIRCLE", Node("自定义命令", "编辑", "圆").Tag);
+            Assert.Equal("CIRCLE", Saved("自定义命令", "编辑", "圆"));
         }
 
         [Fact]
