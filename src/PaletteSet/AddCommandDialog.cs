@@ -61,7 +61,7 @@ namespace PaletteSet
             temptext = text;
             tempTag = Tag;
             this.Text = note;
-            this.label1.Text = "命令分组:";
+            this.label1.Text = "命令说明:";
         }
 
         public string CommandName

@@ -58,9 +58,9 @@ namespace PaletteSet
                 {
                     palSet = new Autodesk.AutoCAD.Windows.PaletteSet("ZDM 辅助设计软件");
                     palSet.Style = PaletteSetStyles.NameEditable;
-                    palSet.Style = PaletteSetStyles.ShowAutoHideButton;
-                    palSet.Style = PaletteSetStyles.ShowPropertiesMenu;
-                    palSet.Style = PaletteSetStyles.ShowCloseButton;
+                    palSet.Style |= PaletteSetStyles.ShowAutoHideButton;
+                    palSet.Style |= PaletteSetStyles.ShowPropertiesMenu;
+                    palSet.Style |= PaletteSetStyles.ShowCloseButton;
                     palSet.Visible = true;
                     palSet.MinimumSize = new System.Drawing.Size(180, 520);
                     // The palette gets its own fresh Smenu, which reads the XML again in its
