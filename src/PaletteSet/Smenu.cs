@@ -100,9 +100,9 @@ namespace PaletteSet
                     // "@ReadOnly" is fully locked. A "@User" node can take children but cannot be
                     // removed or edited. A leaf can be removed or edited but takes no children. A
                     // group with children cannot be removed.
-                    TreeNode tPNode = ParentNode(tNode);
+                    TreeNode tTopNode = TopLevelNode(tNode);
                     // A null Tag casts to null and matches none of the role strings.
-                    if ((string)tPNode.Tag == "@ReadOnly")
+                    if ((string)tTopNode.Tag == "@ReadOnly")
                     {
                         RemoveCommand.Enabled = false;
                         AddCommand.Enabled = false;
@@ -300,7 +300,7 @@ namespace PaletteSet
         /// <summary>
         /// Walks up to the top-level ancestor. A top-level node returns itself.
         /// </summary>
-        private TreeNode ParentNode(TreeNode sonnode)
+        private TreeNode TopLevelNode(TreeNode sonnode)
         {
             while (sonnode.Parent != null)
             {
