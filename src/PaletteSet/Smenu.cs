@@ -231,9 +231,9 @@ namespace PaletteSet
                    // The placeholder child gives the new group Nodes.Count > 0. This makes the
                    // menu and the double-click handler treat it as a group, and it is saved as a
                    // nested element.
-                   TreeNode newNode1 = new TreeNode("未加入命令");
-                   newNode1.Tag = "@Uninitialize";
-                   newTNode.Nodes.Add(newNode1);
+                   TreeNode placeholderNode = new TreeNode("未加入命令");
+                   placeholderNode.Tag = "@Uninitialize";
+                   newTNode.Nodes.Add(placeholderNode);
                    try
                    {
                        SaveXml();

@@ -96,7 +96,7 @@ namespace TreeExXML
             return 0;
         }
 
-        private int TransXML(XmlNodeList Xmlnodes, TreeNode partrenod)
+        private int TransXML(XmlNodeList Xmlnodes, TreeNode parentnode)
         {
             TreeNode newnode;
             foreach (XmlNode Xmlnode in Xmlnodes)
@@ -108,7 +108,7 @@ namespace TreeExXML
                 {
                     newnode.Tag = Xmlnode.Attributes[0].Value;
                 }
-                partrenod.Nodes.Add(newnode);
+                parentnode.Nodes.Add(newnode);
                 if (Xmlnode.ChildNodes.Count > 0)
                 {
                     TransXML(Xmlnode.ChildNodes, newnode);
