@@ -160,7 +160,7 @@ namespace PaletteSet
                 // starts at a clean prompt. Character 13 then acts as Enter.
                 char pressCtrlC = Convert.ToChar(3);
                 Autodesk.AutoCAD.Internal.Utils.WriteToCommandLine(
-                                            pressCtrlC.ToString() + Convert.ToChar(3).ToString());
+                                            pressCtrlC.ToString() + pressCtrlC.ToString());
                 Autodesk.AutoCAD.Internal.Utils.WriteToCommandLine((string)treeView1.SelectedNode.Tag);
                 Autodesk.AutoCAD.Internal.Utils.WriteToCommandLine(Convert.ToChar(13).ToString());
             }
