@@ -125,7 +125,7 @@ namespace TreeExXML
             int n = 0;
             foreach (TreeNode nc in treeView.Nodes)
             {
-                if (nc.Text == pathLevel[n].ToString())
+                if (nc.Text == pathLevel[n])
                 {
                     node = nc;
                     n++;
@@ -145,7 +145,7 @@ namespace TreeExXML
             TreeNode subNode = new TreeNode();
             foreach (TreeNode nc in node.Nodes)
             {
-                if (nc.Text == pathLevel[i].ToString())
+                if (nc.Text == pathLevel[i])
                 {
                     subNode = nc;
                     i++;
